@@ -1,0 +1,12 @@
+namespace GoogleMobileAds.Api
+{
+	/// <summary>
+	/// Gender values for ad targeting.
+	/// </summary>
+	public enum Gender
+	{
+		Unknown,
+		Male,
+		Female
+	}
+}
