@@ -6,6 +6,7 @@ using UnityEngine;
 public class AcidInfo {
 	public enum AcidType
 	{
+		None,
 		ExtraSmall,
 		Small,
 		Vertical,

@@ -28,9 +28,9 @@ public class BackButtonListener : MonoBehaviour {
 	void Update () {
 
 		if (Input.GetKeyDown (KeyCode.Escape)) {
-			// A State of None is treated as paused, so Escape resumes play and skips the
-			// configured command; any other state except Playing ignores the press.
-			if(manager != null && manager.state == ObjectsManager.State.None)
+			// While paused, Escape resumes play and skips the configured command; any other
+			// state except Playing ignores the press.
+			if(manager != null && manager.state == ObjectsManager.State.Paused)
 			{
 				manager.resumeAll();
 				return;

@@ -936,6 +936,16 @@ public class ClipperController {
     }
 
     /// <summary>
+    /// Values for executeBombAction: Intersect cuts the clip areas out of the subjects, Reduce
+    /// reduces the subjects to their overlap with the clip areas.
+    /// </summary>
+    public static class BombAction
+    {
+        public const int Intersect = 0;
+        public const int Reduce = 1;
+    }
+
+    /// <summary>
     /// A type of 0 subtracts the clip areas. Any other value keeps only the overlap.
     /// </summary>
     public bool executeBombAction(int type)

@@ -2,6 +2,12 @@ using UnityEngine;
 using System;
 
 public class DataHolder : MonoBehaviour {
+  // Clip indices of the background music player.
+  public static class MUSIC_TYPE
+  {
+    public const int BACKGROUND = 0;
+  }
+
   public string levelPrefix = "LEVEL_";
   public int restartCount;//needed for true launch of the level
   public int maxLevelNumber;
