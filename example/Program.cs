@@ -118,7 +118,7 @@ public static class Host
 	public static string State() {
 		StringBuilder s = new StringBuilder();
 		s.AppendLine("scene " + Application.loadedLevelName + ", frame " + Time.frameCount);
-		List<string> texts = new List<string>(), buttons = new List<string>(), enemies = new List<string>(), bonuses = new List<string>(), filled = new List<string>();
+		List<string> texts = new List<string>(), buttons = new List<string>(), enemies = new List<string>(), bonuses = new List<string>(), filled = new List<string>(), others = new List<string>();
 		Camera camera = GameObject.Find("Main Camera").camera;
 		int amoebas = 0;
 		foreach (GameObject go in Engine.SceneObjects()) {
@@ -127,9 +127,15 @@ public static class Host
 				continue;
 			if (go.GetComponent<AmoebaController>() != null)
 				amoebas++;
+			bool faded = go.renderer != null && go.renderer.material.color.a == 0;
 			TextMesh text = go.GetComponent<TextMesh>();
-			if (text != null && text.text != string.Empty && go.layer != 5)
+			if (text != null && text.text != string.Empty && go.layer != 5 && !faded)
 				texts.Add(go.name + " \"" + text.text + "\"");
+			if (go.transform.parent != null && go.transform.parent.name == "Gems")
+				others.Add("gem " + go.name);
+			HandController hand = go.GetComponent<HandController>();
+			if (hand != null && !faded)
+				others.Add("hand " + Point(p) + (hand.Pressed ? " pressed" : string.Empty));
 			if (go.layer == 5 && go.collider2D != null)
 				buttons.Add(go.name + " " + Point(p));
 			if (go.GetComponent<EnemyController>() != null || go.GetComponent<SnakePartController>() != null)
@@ -141,6 +147,10 @@ public static class Host
 		}
 		s.AppendLine("texts: " + string.Join(", ", texts));
 		s.AppendLine("buttons: " + string.Join(", ", buttons));
+		foreach (string other in others)
+			s.AppendLine(other);
+		if (camera.transform.position.x != 0 || camera.transform.position.y != 0)
+			s.AppendLine("camera shaking " + Point(camera.transform.position));
 		if (amoebas > 0)
 			s.AppendLine("amoebas: " + amoebas);
 		GameObject playerObject = GameObject.FindGameObjectWithTag("Player");
