@@ -21,8 +21,15 @@ public abstract class World : IDisposable
 		Host.Tick(1);
 	}
 
+	/// <summary>
+	/// A scene object by name, shown or hidden.
+	/// </summary>
+	protected static GameObject Named(string objectName) {
+		return Engine.SceneObjects().Find(go => go.name == objectName);
+	}
+
 	protected static T Get<T>(string objectName) where T : Component {
-		return GameObject.Find(objectName).GetComponent<T>();
+		return Named(objectName).GetComponent<T>();
 	}
 
 	protected static ObjectsManager Manager { get { return Get<ObjectsManager>("ScriptContainer"); } }
