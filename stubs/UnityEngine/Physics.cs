@@ -88,7 +88,6 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Vector2 point;
-		public Collider2D collider;
 	}
 
 	public static class Physics2D
@@ -129,19 +128,17 @@ namespace UnityEngine
 		}
 
 		public static int LinecastNonAlloc(Vector2 start, Vector2 end, RaycastHit2D[] results, int layerMask) {
-			List<KeyValuePair<float, Collider2D>> hits = new List<KeyValuePair<float, Collider2D>>();
+			List<float> hits = new List<float>();
 			foreach (Collider2D c in Usable(layerMask)) {
 				float t;
 				if (Cast(c.WorldPoints(), start, end, out t))
-					hits.Add(new KeyValuePair<float, Collider2D>(t, c));
+					hits.Add(t);
 			}
 			// Nearest hit first.
-			hits.Sort((a, b) => a.Key.CompareTo(b.Key));
+			hits.Sort();
 			int count = Math.Min(hits.Count, results.Length);
-			for (int i = 0; i < count; i++) {
-				results[i].point = start + (end - start) * hits[i].Key;
-				results[i].collider = hits[i].Value;
-			}
+			for (int i = 0; i < count; i++)
+				results[i].point = start + (end - start) * hits[i];
 			return count;
 		}
 

@@ -88,11 +88,6 @@ namespace UnityEngine
 
 		public void SetBool(string parameter, bool value) { bools[parameter] = value; }
 
-		public bool GetBool(string parameter) {
-			bool value;
-			return bools.TryGetValue(parameter, out value) && value;
-		}
-
 		void Update() {
 			if (lastFrame != Time.frameCount - 1)
 				clipTime = 0;
