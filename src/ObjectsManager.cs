@@ -308,8 +308,8 @@ public class ObjectsManager : MonoBehaviour
 		
 		DataHolder dataHolder = DataHolder.getInstance();
 		
-		// After a restart no interstitial is set up, so interstitial stays null; showInterstitials
-		// would then fail when doShowAds is true.
+		// After a restart no interstitial is set up, so interstitial stays null and
+		// showInterstitials loads the next level without an ad.
 		if(dataHolder.restartCount > 0) return;
 		
 		// A preloaded interstitial is taken over once and cleared from DataHolder so no other
@@ -340,7 +340,7 @@ public class ObjectsManager : MonoBehaviour
 	
 	public bool showInterstitials(string levelToLoad)
 	{
-		if(!doShowAds) return false;
+		if(!doShowAds || interstitial == null) return false;
 		
 		return interstitial.showInterstitial(levelToLoad);
 	}

@@ -91,4 +91,25 @@ public class FlowTests : World
 		Assert.Equal(5, Player.lives);
 		Assert.Same(ad, Manager.interstitial);
 	}
+
+	[Fact]
+	public void NextLoadsTheLevelWithoutAnAdWhenRestartsLeftItNone() {
+		Start("Game", 5);
+		Win();
+		Press(Board.replayBtn);
+		Host.Key(KeyCode.Escape);
+		Assert.True(TickUntil(() => BoardUp(MessageBoardController.BoardType.Pause), 100));
+		Press(Board.replayBtn);
+		Win();
+		Press(Board.nextBtn);
+		Assert.Null(Manager.interstitial);
+		Assert.True(TickUntil(() => BoardUp(MessageBoardController.BoardType.StartScreen), 100));
+		Press(Board.resumeBtn);
+		Win();
+
+		List<string> lines = Reported(() => Press(Board.nextBtn));
+		Assert.DoesNotContain("[ad] interstitial shown", lines);
+		Assert.Contains("scene Game loaded", lines);
+		Assert.Equal(7, Manager.levelInfo.number);
+	}
 }
