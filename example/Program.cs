@@ -138,6 +138,8 @@ public static class Host
 				others.Add("hand " + Point(p) + (hand.Pressed ? " pressed" : string.Empty));
 			if (go.layer == 5 && go.collider2D != null)
 				buttons.Add(go.name + " " + Point(p));
+			if (go.GetComponent<BubbleController>() != null || go.GetComponent<ExplosionController>() != null || go.GetComponent<LightningController>() != null)
+				others.Add(go.name + " " + Point(p));
 			if (go.GetComponent<EnemyController>() != null || go.GetComponent<SnakePartController>() != null)
 				enemies.Add(go.name + " " + Point(p));
 			if (go.GetComponent<BonusController>() != null)
@@ -157,6 +159,9 @@ public static class Host
 		if (playerObject != null) {
 			PlayerController player = playerObject.GetComponent<PlayerController>();
 			s.AppendLine("player " + Point(playerObject.transform.position) + ", lives " + player.lives + ", " + (playerObject.GetComponent<CutController>().Cutting ? "cutting" : "not cutting"));
+			TextMesh clock = GameObject.Find("Clock").GetComponent<TextMesh>();
+			if (!clock.color.Equals(Scenes.clockColor) || clock.transform.localScale != Vector3.one)
+				s.AppendLine(string.Format(CultureInfo.InvariantCulture, "clock colour ({0:0.00}, {1:0.00}, {2:0.00}), scale {3:0.00}", clock.color.r, clock.color.g, clock.color.b, clock.transform.localScale.x));
 			s.AppendLine("enemies: " + string.Join(", ", enemies));
 			s.AppendLine("bonuses: " + string.Join(", ", bonuses));
 			s.AppendLine("filled areas: " + string.Join(", ", filled));

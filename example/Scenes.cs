@@ -13,6 +13,11 @@ public static class Scenes
 	public static int level;
 	public static bool gestures;
 
+	/// <summary>
+	/// The HUD clock's colour before any time alert.
+	/// </summary>
+	public static readonly Color clockColor = new Color(1, 0.81960785f, 0);
+
 	const int UI = 5, AcidBody = 8, PlayerLayer = 9, Walls = 10, Field = 11, Border = 12, BorderTrigger = 13;
 	const int Hazard = 15, Filled = 16, Perimeter = 17, BonusLayer = 18, AcidEdge = 19;
 
@@ -219,7 +224,7 @@ public static class Scenes
 		manager.bringer = bringer;
 
 		TextMesh hud = Text("HUD", null, -6, 4.5f, string.Empty);
-		Text("Clock", hud.transform, 0, 4.5f, string.Empty).color = new Color(1, 0.81960785f, 0);
+		Text("Clock", hud.transform, 0, 4.5f, string.Empty).color = clockColor;
 		BMGUIController gui = hud.gameObject.AddComponent<BMGUIController>();
 		gui.manager = manager;
 		gui.timer = timer;
