@@ -137,7 +137,7 @@ public static class Host
 			if (hand != null && !faded)
 				others.Add("hand " + Point(p) + (hand.Pressed ? " pressed" : string.Empty));
 			if (go.layer == 5 && go.collider2D != null)
-				buttons.Add(go.name + " " + Point(p));
+				buttons.Add(go.name + " " + Point(p) + (go.GetComponent<LevelButtonController>() != null && go.GetComponent<LevelButtonController>().lockSign.activeSelf ? " locked" : string.Empty));
 			if (go.GetComponent<BubbleController>() != null || go.GetComponent<ExplosionController>() != null || go.GetComponent<LightningController>() != null)
 				others.Add(go.name + " " + Point(p));
 			if (go.GetComponent<EnemyController>() != null || go.GetComponent<SnakePartController>() != null)

@@ -61,6 +61,15 @@ public static class Scenes
 		}
 		Obj("CurrentBlock", indicator, -0.75f, 1.5f);
 
+		// A row of level buttons at the foot of each block: level 0 on the first, 15 on each other.
+		for (int n = 0; n <= 45; n++) {
+			float x = n == 0 ? 0 : 18 * ((n + 14) / 15) + (n - 1) % 15 - 7;
+			LevelButtonController button = Button("Level " + n, swiper.blocks.transform, x, -3.3f, 0.8f, 0.8f).AddComponent<LevelButtonController>();
+			button.level = n;
+			button.swiper = swiper;
+			button.lockSign = Obj("Lock", button.transform, x, -3.3f);
+		}
+
 		Button("Play", null, 0, 0, 3, 1).AddComponent<LongButtonController>().levelToLoad = "Game";
 
 		TotalsController totals = Obj("Totals", null, 0, -2).AddComponent<TotalsController>();

@@ -103,4 +103,29 @@ public class MenuTests : World
 		Assert.Equal(kept, Engine.SceneObjects().FindAll(go => go.name == "DATA" || go.name == "BG_Audio"));
 		Assert.True(Data.audioPlayer.musicSource.isPlaying);
 	}
+
+	[Fact]
+	public void AnOpenLevelStartsFromItsBlockButNotAtTheEndOfASwipe() {
+		File.WriteAllText(prefs, "highscores\t0\nstars\t0\nlocks\t0;0;0;1\ntotalWins\t0\ntotalLosses\t0\ncurrentBlock\t1\n");
+		Start("Menu");
+		// The row follows the finger, so this swipe back to the first block ends over the open level 2.
+		Host.Swipe(-8, -3.3f, 0, -3.3f);
+		Assert.Equal(0, Named("Level 2").transform.position.x, 0.01);
+		Host.Tick(30);
+		Host.Swipe(3, 2, -3, 2);
+		Host.Tick(30);
+		Tap("Level 3");
+		Host.Tick(2);
+		Assert.Equal("Menu", Application.loadedLevelName);
+		Assert.True(Named("Level 3").transform.FindChild("Lock").gameObject.activeSelf);
+
+		for (int i = 0; i < 50; i++)
+			Tap("Egg");
+		Tap("Level 3");
+		Host.Tick(2);
+		Assert.Equal("Game", Application.loadedLevelName);
+		Assert.Equal(3, Manager.levelInfo.number);
+		Assert.Equal(MessageBoardController.BoardType.StartScreen, Manager.messageBoard.type);
+		Assert.Equal(ObjectsManager.State.Paused, Manager.state);
+	}
 }
