@@ -108,7 +108,6 @@ public class BG_AudioPlayer : MonoBehaviour {
                 if (src.isPlaying)
                 {
                     src.Stop();
-                    break;
                 }
             }
         }

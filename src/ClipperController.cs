@@ -470,7 +470,7 @@ public class ClipperController {
     {
         List<IntPoint> childContour = child.Contour;
         int contourInd = 0;
-        int upperPointY = childContour[0].Y;
+        int upperPointY = int.MinValue;
         int iFrom = 0, iTo = 1;
 
         bool horizEdge = false;
@@ -739,9 +739,9 @@ public class ClipperController {
         for (int i = 0; i < pointsToMove.Count; i++)
         {
             int ptoM = pointsToMove[i];
-            // The comparison is strictly greater, so a point sitting exactly at renumberFromIndex
-            // stays where it is. It marks the split or contact point the hole gets attached to.
-            if (ptoM > renumberFromIndex)
+            // A split point exactly at renumberFromIndex stays where it is, as the hole goes in
+            // after it; a contact point there has the hole inserted before it and moves too.
+            if (ptoM > renumberFromIndex || (ptoM == renumberFromIndex && !splitted))
             {
                 pointsToMove[i] = ptoM + holePointsToInc;
             }

@@ -17,7 +17,7 @@ public class CutController : MonoBehaviour {
 	public GameObject holesFolder;
 	public GameObject acidsFolder;
 	GameObject[] _enemies;
-	AcidController[] _acids;
+	AcidController[] _acids = new AcidController[0];
 
 
 	private PlayerController playerController;
@@ -56,7 +56,7 @@ public class CutController : MonoBehaviour {
 			}
 	}
 	public void refreshAcids(){
-			if (enemiesFolder != null) {
+			if (acidsFolder != null) {
 			AcidController[] ac_scrips = acidsFolder.GetComponentsInChildren<AcidController> ();
 			_acids = new AcidController[ac_scrips.Length];
 				for (int i = 0; i < ac_scrips.Length; i++) {

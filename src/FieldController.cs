@@ -48,9 +48,9 @@ public class FieldController : MonoBehaviour
         {
             int t1 = triangles[t], t2 = triangles[t + 1], t3 = triangles[t + 2];
             Vector2 p1, p2, p3;
-            // When two indices are adjacent, those two points are taken as an axis-aligned edge
-            // and the third as the apex, so the area is half the edge length times the apex offset
-            // along the other axis. This holds only if that edge really is horizontal or vertical.
+            // When two indices are adjacent, those two points are taken as an edge and the third as
+            // the apex. A vertical edge gives half its length times the apex offset along x; any
+            // other edge gives half the cross product of the two sides.
             if (Mathf.Abs(t1 - t2) == 1)
             {
                 p1 = points[t1];
@@ -64,7 +64,7 @@ public class FieldController : MonoBehaviour
                     square += (0.5f * (Mathf.Abs(p1.y - p2.y)) * (Mathf.Abs(p3.x - p1.x)));
                 } else
                 {
-                    square += (0.5f * (Mathf.Abs(p1.x - p2.x)) * (Mathf.Abs(p3.y - p1.y)));
+                    square += 0.5f * Mathf.Abs((p2.x - p1.x) * (p3.y - p1.y) - (p3.x - p1.x) * (p2.y - p1.y));
                 }
             } else if (Mathf.Abs(t1 - t3) == 1)
             {
@@ -77,7 +77,7 @@ public class FieldController : MonoBehaviour
                 }
                 else
                 {
-                    square += (0.5f * (Mathf.Abs(p1.x - p2.x)) * (Mathf.Abs(p3.y - p1.y)));
+                    square += 0.5f * Mathf.Abs((p2.x - p1.x) * (p3.y - p1.y) - (p3.x - p1.x) * (p2.y - p1.y));
                 }
 
             } else if (Mathf.Abs(t2 - t3) == 1)
@@ -91,7 +91,7 @@ public class FieldController : MonoBehaviour
                 }
                 else
                 {
-                    square += (0.5f * (Mathf.Abs(p1.x - p2.x)) * (Mathf.Abs(p3.y - p1.y)));
+                    square += 0.5f * Mathf.Abs((p2.x - p1.x) * (p3.y - p1.y) - (p3.x - p1.x) * (p2.y - p1.y));
                 }
             }
             else
@@ -108,7 +108,7 @@ public class FieldController : MonoBehaviour
 
     /// <summary>
     /// Heron's formula. For sides 3, 4 and 5, p is 6 and the area is sqrt(6*3*2*1) = 6. Rounding
-    /// can push the product slightly below zero for a flat triangle, and Sqrt then returns NaN.
+    /// can push the product slightly below zero for a flat triangle, which is taken as zero.
     /// </summary>
     private float calcTriangleSquare(Vector2 pnt1, Vector2 pnt2, Vector2 pnt3)
     {
@@ -117,7 +117,7 @@ public class FieldController : MonoBehaviour
         float b = (pnt2 - pnt3).magnitude;
         float c = (pnt3 - pnt1).magnitude;
         float p = (a + b + c) / 2.0f;
-        res = Mathf.Sqrt(p * (p - a) * (p - b) * (p - c));
+        res = Mathf.Sqrt(Mathf.Max(0f, p * (p - a) * (p - b) * (p - c)));
         return res;
     }
 

@@ -108,7 +108,7 @@ public class HandController : MonoBehaviour {
         {
           // Overshoot carries into the next part, e.g. 0.02 left with step 0.03 gives currTime
           // -0.01, so the next part loses 0.01.
-          times[0].time -= currTime;
+          times[0].time += currTime;
         }
       }
       else

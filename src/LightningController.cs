@@ -26,7 +26,7 @@ public class LightningController : MonoBehaviour {
 	void SetRotation()
 	{
 		angles.Set (0, 0, angle);
-		// Rotate is relative, so turns add up: three loops turn 0, 180, then 270 degrees.
-		transform.Rotate (angles);
+		// The angle is set, not added, so three loops turn 0, 180, then 270 degrees.
+		transform.localRotation = Quaternion.Euler (angles);
 	}
 }

@@ -58,7 +58,7 @@ public class MessageController : MonoBehaviour {
 				if (times.Count == 0)
 					animate = false;
 				else {
-					times[0].time -= currentTime;
+					times[0].time += currentTime;
 				}
 			}
 			else {
@@ -121,7 +121,9 @@ public class MessageController : MonoBehaviour {
 
 		// Background sits at fixed depth -0.8 so it renders apart from the text.
 		pos.z = -0.8f;
-		background.position = pos;
+		if (background != null) {
+			background.position = pos;
+		}
 
 		colorTimes.Clear();
 		AnimPart part = new AnimPart();
@@ -152,10 +154,10 @@ public class MessageController : MonoBehaviour {
 	public void pause() {
 		paused = true;
 		prevColor = line1.renderer.material.color;
-		prevColorBg = background.renderer.material.color;
 		line1.renderer.material.color = Color.clear;
 		line2.renderer.material.color = Color.clear;
 		if (background != null) {
+			prevColorBg = background.renderer.material.color;
 			background.renderer.material.color = Color.clear;
 		}
 	}

@@ -468,8 +468,7 @@ public class ObjectsManager : MonoBehaviour
 				DataHolder.getInstance().PlaySFXSound(0);
 				
 				
-				// Lives are decremented before this check, so with 0 lives at the win one pass
-				// still runs and lives reaches -1.
+				// Lives are decremented before this check; with 0 lives at the win no pass runs.
 				if(player.lives > 0)
 				{
 					lifeBonusTime = 0.3f;
@@ -630,7 +629,7 @@ public class ObjectsManager : MonoBehaviour
 	public void showLifeBonus()
 	{
 		lifeBonusTime = 1.5f;
-		lifeBonus = true;
+		lifeBonus = player.lives > 0;
 		additionalPause = true;
 	}
 	

@@ -250,6 +250,7 @@ public class PathNode: MonoBehaviour
 			{
 				nextNode.previousNode = tempCN;							
 				tempCN.setNextNode(nextNode);
+				tempCN.previousNode = this;
 				// Renumbering begins at the clone with this node's index, so the clone gets
 				// index+1 and every node after it shifts up by one.
 				tempCN.renameSubsequent(gameObject, index);
@@ -268,13 +269,12 @@ public class PathNode: MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Stops at the end node, the first node, the starting object, or an index already below
-	/// prevIndex; the 10000 cap bounds recursion on a circular path.
+	/// Renumbers up to and including the end node; stops at the first node, the starting object,
+	/// or an index already below prevIndex; the 10000 cap bounds recursion on a circular path.
 	/// </summary>
 	private void renameSubsequent(GameObject startingObject, int prevIndex)
 	{		
-		if( nextNode == null ||
-		    previousNode == null ||
+		if( previousNode == null ||
 		    this.gameObject.Equals(startingObject) ||
 		    index < prevIndex)
 		    return;
@@ -284,7 +284,8 @@ public class PathNode: MonoBehaviour
 		
 		index = prevIndex + 1;
 		gameObject.name = "CN" + index;
-		nextNode.renameSubsequent(startingObject, index);
+		if(nextNode != null)
+			nextNode.renameSubsequent(startingObject, index);
 	}
 	
 	/// <summary>

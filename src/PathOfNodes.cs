@@ -92,11 +92,12 @@ public class PathOfNodes : MonoBehaviour {
 	{
 		if(length > 2){
 			// Deleting from the far end down to index 2 keeps the first three nodes.
-			for(int i = length; i >= 2; --i){
+			for(int i = length - 2; i >= 2; --i){
 				PathNode tempCN = this[i];
 				tempCN.DeleteNext();
 			}
-			end = this[1];
+			end = this[2];
+			length = 3;
 		}
 		
 	}

@@ -39,9 +39,8 @@ public class PopupMsgController : MonoBehaviour
 			}
 			
 			Vector3 position = transform.position;
-			// Rises by the fixed timestep each frame, not the frame delta, so the climb speed
-			// depends on frame rate.
-			position.y += upSpeed * Time.fixedDeltaTime;
+			// Rises by the frame delta, so the climb speed does not depend on frame rate.
+			position.y += upSpeed * Time.deltaTime;
 			transform.position = position;
 		}
 	}

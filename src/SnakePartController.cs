@@ -79,7 +79,7 @@ public class SnakePartController : MonoBehaviour {
 
     public void addNextPart() {
 
-        if(rest == 0) {
+        if(rest <= 0) {
             return;
         }
 

@@ -131,8 +131,14 @@ public class PlayTests : World
 		Host.Tick(2);
 		Assert.True(Player.lightningController.gameObject.activeSelf);
 		Assert.True(Get<TextMesh>("Clock").color.g < 0.8f);
-		Host.Tick(480);
-		Assert.Equal(4, Player.lives);
+		// The last alert's lightning turns 0, 180, then 270 degrees, whatever the earlier ones left.
+		GameObject lightning = Player.lightningController.gameObject;
+		Assert.True(TickUntil(() => lightning.activeSelf && Manager.timer.getAlertLevel() == 9, 450));
+		Host.Tick(16);
+		Assert.Equal(180, lightning.transform.rotation.eulerAngles.z, 1);
+		Host.Tick(15);
+		Assert.Equal(270, lightning.transform.rotation.eulerAngles.z, 1);
+		Assert.True(TickUntil(() => Player.lives == 4, 100));
 		Assert.Equal("_ 01:59", Get<TextMesh>("Clock").text);
 	}
 }
