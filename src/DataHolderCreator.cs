@@ -7,7 +7,7 @@ public class DataHolderCreator : MonoBehaviour {
   void Start () {
     // The object is found by name, so the name set below must stay "DATA" or every scene start
     // creates another copy.
-    GameObject dataObj = GameObject.Find("DATA") as GameObject;
+    GameObject dataObj = GameObject.Find("DATA");
     
     if (dataObj == null)
     {
@@ -17,7 +17,7 @@ public class DataHolderCreator : MonoBehaviour {
       
       DontDestroyOnLoad(dataObj);
       
-      DataHolder dataCls = dataObj.GetComponent<DataHolder>() as DataHolder;
+      DataHolder dataCls = dataObj.GetComponent<DataHolder>();
       
       // init runs before audioPlayer is assigned, so init must not play sound.
       dataCls.init();
@@ -28,7 +28,7 @@ public class DataHolderCreator : MonoBehaviour {
 
       DontDestroyOnLoad(audioObj);
 
-      BG_AudioPlayer audioPlayer = audioObj.GetComponent<BG_AudioPlayer>() as BG_AudioPlayer;
+      BG_AudioPlayer audioPlayer = audioObj.GetComponent<BG_AudioPlayer>();
 
       dataCls.audioPlayer = audioPlayer;
     }

@@ -54,8 +54,8 @@ public class EnemyController : MonoBehaviour {
         // Guards against running twice when init is called before Start.
         if(initialized) return;
         snake = GetComponent<SnakeController>();
-        GameObject gameObject = GameObject.FindGameObjectWithTag("Player");
-        playerController = gameObject.GetComponent<PlayerController>();
+        GameObject playerObject = GameObject.FindGameObjectWithTag("Player");
+        playerController = playerObject.GetComponent<PlayerController>();
         currentSpeed = Vector2.zero;
         initialized = true;
     }

@@ -71,10 +71,10 @@ public class FieldTimer : MonoBehaviour
     /// </summary>
     public static string getTimeStr(float time)
     {
-        int ftimeseconds = Mathf.RoundToInt(time);
-        int mins = ftimeseconds / 60;
-        ftimeseconds %= 60;
-        return mins.ToString("00") + ":" + ftimeseconds.ToString("00");
+        int seconds = Mathf.RoundToInt(time);
+        int mins = seconds / 60;
+        seconds %= 60;
+        return mins.ToString("00") + ":" + seconds.ToString("00");
     }
 
     public void stopCallback()

@@ -24,8 +24,8 @@ public class TotalsController : MonoBehaviour {
 		int g_golden = 0;
 		int g_silver = 0;
 		int g_bronze = 0;
-		int totalLosses = holder.getTotalLosses();
-		int totalWins = holder.getTotalWins();
+		int losses = holder.getTotalLosses();
+		int wins = holder.getTotalWins();
 
 		// The bound is inclusive, so level maxLevelNumber is counted too.
 		for (int i = 0; i<=holder.maxLevelNumber; i++) {
@@ -47,13 +47,13 @@ public class TotalsController : MonoBehaviour {
 		totalGemsBronze.text = g_bronze.ToString();
 		totalGemsSilver.text = g_silver.ToString();
 		totalGemsGolden.text = g_golden.ToString();
-		this.totalWins.text = totalWins.ToString();
-		this.totalLosses.text = totalLosses.ToString();
-		int playedlevels = totalWins + totalLosses;
+		totalWins.text = wins.ToString();
+		totalLosses.text = losses.ToString();
+		int playedlevels = wins + losses;
 		if (playedlevels > 0) {
 			// Rounds to one decimal place, e.g. 2 wins of 3 played gives Round(666.67) / 10 =
 			// 66.7.
-			float formattedPercent = (Mathf.Round (10f * 100 * totalWins / playedlevels) / 10);
+			float formattedPercent = (Mathf.Round (10f * 100 * wins / playedlevels) / 10);
 			winLossPercent.text = formattedPercent.ToString ("0.0") + " %";
 		} else {
 			winLossPercent.text = "-";
