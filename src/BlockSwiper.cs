@@ -215,9 +215,9 @@ public class BlockSwiper : MonoBehaviour {
 	/// row always scrolls back into alignment even without a page change.
 	/// </summary>
 	void defineBlocksPosition(float delta) {
-		float swiptTime = Time.time-swipeStartTime;
+		float swipeTime = Time.time-swipeStartTime;
 		float minDelta = 0.05f;
-		if (swiptTime < 0.05f) minDelta = 0.025f;
+		if (swipeTime < 0.05f) minDelta = 0.025f;
 
 		if (Mathf.Abs(delta) >= blockWidth*minDelta) {
 			int dir = 0;

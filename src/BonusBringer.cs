@@ -69,7 +69,7 @@ public class BonusBringer : MonoBehaviour
     Vector2 getBonusPosition()
     {
         Vector2 result = Vector2.zero;
-        Vector2 dir1 = Vector2.zero;
+        Vector2 direction = Vector2.zero;
         
         if (FarestPoint)
         {
@@ -84,12 +84,12 @@ public class BonusBringer : MonoBehaviour
                     result.x = 7;
                 }
             result = result.normalized;
-            dir1 = -result;
+            direction = -result;
             // Starts 10 units out and casts back toward the origin to land on the first surface
             // met.
             result = result * 10;
 
-            if (tracePosition(ref result, dir1))
+            if (tracePosition(ref result, direction))
             {
                 return result;
             }
@@ -111,31 +111,31 @@ public class BonusBringer : MonoBehaviour
     Vector2 RandomBonusPosition()
     {
         Vector2 result = Vector2.zero;
-        Vector2 dir1 = Vector2.zero;
+        Vector2 direction = Vector2.zero;
         result.x = Mathf.Round(10*Random.Range(-7.0f, 7.0f))/10;
         result.y = Mathf.Round(10*Random.Range(-4.5f, 3.5f))/10;
 
-        dir1.Set(1, 0);
+        direction.Set(1, 0);
 
-        if (tracePosition(ref result, dir1))
+        if (tracePosition(ref result, direction))
         {
             return result;
         }
 
-        dir1.Set(-1, 0);
-        if (tracePosition(ref result, dir1))
+        direction.Set(-1, 0);
+        if (tracePosition(ref result, direction))
         {
             return result;
         }
 
-        dir1.Set(0, 1);
-        if (tracePosition(ref result, dir1))
+        direction.Set(0, 1);
+        if (tracePosition(ref result, direction))
         {
             return result;
         }
 
-        dir1.Set(0, -1);
-        if (tracePosition(ref result, dir1))
+        direction.Set(0, -1);
+        if (tracePosition(ref result, direction))
         {
             return result;
         }
@@ -145,27 +145,27 @@ public class BonusBringer : MonoBehaviour
         result.x = Mathf.Round(10 * Random.Range(-1.0f, 1.0f)) / 10;
         result.y = Mathf.Round(10 * Random.Range(-1.5f, 0.5f)) / 10;
 
-        dir1.Set(1, 0);
+        direction.Set(1, 0);
 
-        if (tracePosition(ref result, dir1))
+        if (tracePosition(ref result, direction))
         {
             return result;
         }
 
-        dir1.Set(-1, 0);
-        if (tracePosition(ref result, dir1))
+        direction.Set(-1, 0);
+        if (tracePosition(ref result, direction))
         {
             return result;
         }
 
-        dir1.Set(0, 1);
-        if (tracePosition(ref result, dir1))
+        direction.Set(0, 1);
+        if (tracePosition(ref result, direction))
         {
             return result;
         }
 
-        dir1.Set(0, -1);
-        if (tracePosition(ref result, dir1))
+        direction.Set(0, -1);
+        if (tracePosition(ref result, direction))
         {
             return result;
         }
@@ -190,7 +190,7 @@ public class BonusBringer : MonoBehaviour
 
     void bringBonus()
     {
-        BonusController.BonusType inType = BonusController.BonusType.PlusTime;
+        BonusController.BonusType bonusType = BonusController.BonusType.PlusTime;
         // The int overload excludes its maximum, so this returns 1 to 4 and case 5 is never
         // reached. PlusTime has two of the four cases, so it comes up half the time.
         int rand = Random.Range(1, 5);
@@ -200,19 +200,19 @@ public class BonusBringer : MonoBehaviour
 
         switch (rand)
         {
-            case 1: inType = BonusController.BonusType.PlusTime;
+            case 1: bonusType = BonusController.BonusType.PlusTime;
                 break;
-            case 2: inType = BonusController.BonusType.PlusLife;
+            case 2: bonusType = BonusController.BonusType.PlusLife;
                 break;
-            case 3: inType = BonusController.BonusType.Speed;
+            case 3: bonusType = BonusController.BonusType.Speed;
                 break;
-            case 4: inType = BonusController.BonusType.PlusTime;
+            case 4: bonusType = BonusController.BonusType.PlusTime;
                 break;
-            case 5: inType = BonusController.BonusType.EnemySlow;
+            case 5: bonusType = BonusController.BonusType.EnemySlow;
                 break;
         }
 
-        man.PlaceBonus(pos, inType);
+        man.PlaceBonus(pos, bonusType);
 
         counter++;
         // After every third bonus the next one uses a random position; all others use the mirrored

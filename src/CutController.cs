@@ -48,19 +48,19 @@ public class CutController : MonoBehaviour {
 
 	public void refreshEnemies(){
 				if (enemiesFolder != null) {
-			EnemyController[] en_scrips = enemiesFolder.GetComponentsInChildren<EnemyController> ();
-			_enemies = new GameObject[en_scrips.Length];
-				for (int i = 0; i < en_scrips.Length; i++) {
-					_enemies [i] = en_scrips[i].gameObject;
+			EnemyController[] enemyScripts = enemiesFolder.GetComponentsInChildren<EnemyController> ();
+			_enemies = new GameObject[enemyScripts.Length];
+				for (int i = 0; i < enemyScripts.Length; i++) {
+					_enemies [i] = enemyScripts[i].gameObject;
 				}
 			}
 	}
 	public void refreshAcids(){
 			if (acidsFolder != null) {
-			AcidController[] ac_scrips = acidsFolder.GetComponentsInChildren<AcidController> ();
-			_acids = new AcidController[ac_scrips.Length];
-				for (int i = 0; i < ac_scrips.Length; i++) {
-					_acids [i] = ac_scrips [i];
+			AcidController[] acidScripts = acidsFolder.GetComponentsInChildren<AcidController> ();
+			_acids = new AcidController[acidScripts.Length];
+				for (int i = 0; i < acidScripts.Length; i++) {
+					_acids [i] = acidScripts [i];
 				}
 		}
 	}
@@ -169,12 +169,12 @@ public class CutController : MonoBehaviour {
 		clipContr.setInitialFromResult ();
 		clipContr.setExcludeMergedPath(ClipperLib.PolyType.ptClip);
 		if (clipContr.execute (true)) {
-			int count = 0;
+			int enemyPartCount = 0;
 			ClipperLib.PolyTree result = clipContr.getResult ();
 			List<ClipperLib.PolyNode> excludeList = new List<ClipperLib.PolyNode> ();
 			// Fills every enemy-free outer polygon and lists it. excludeHoles then takes the
 			// listed ones out of the tree.
-			processResultNode (result, excludeList, ref count);
+			processResultNode (result, excludeList, ref enemyPartCount);
 			excludeHoles (result, excludeList);
 		}
 		currentCutPath.setFinishedCutPath ();
@@ -306,11 +306,11 @@ public class CutController : MonoBehaviour {
 		mesh.vertices = vertices;
 		// UVs equal the xy positions, so the texture follows world coordinates.
 		mesh.uv = pointsContour;
-		int[] triagles = triangulator.Triangulate ();
+		int[] triangles = triangulator.Triangulate ();
 		// The filled area comes from the triangles and is added to the level total.
-		fc.calcSquare (pointsContour, triagles); 
+		fc.calcSquare (pointsContour, triangles); 
 		man.filledSquare += fc.Square;
-		mesh.triangles = triagles;
+		mesh.triangles = triangles;
 		mesh.colors = null;
     }
 
@@ -323,10 +323,10 @@ public class CutController : MonoBehaviour {
 						if (_enemies [i].activeSelf == true) {
 				Vector3 curEnemyPosition = _enemies [i].gameObject.transform.position; 
 				bool holeContainEnemy = false;
-								if (ContainsEnemy (node, curEnemyPosition) == true) {
+								if (ContainsPoint (node, curEnemyPosition) == true) {
 										foreach (ClipperLib.PolyNode child in node.Childs) {
 												if (child.IsHole == true) {
-														if (ContainsEnemy (child, curEnemyPosition) == true) {
+														if (ContainsPoint (child, curEnemyPosition) == true) {
 																holeContainEnemy = true;
 																break;
 														}
@@ -348,21 +348,21 @@ public class CutController : MonoBehaviour {
 	/// </summary>
 	private void ProcessAcids(ClipperLib.PolyNode node){
 		for (int i = 0; i < _acids.Length; i++) {
-			Vector3 curAcidPosition = (Vector3)_acids[i].initialPosition; 
-			bool holeContainEnemy = false;
+			Vector3 curAcidPosition = _acids[i].initialPosition; 
+			bool holeContainsAcid = false;
 
-			if (ContainsEnemy (node, curAcidPosition) == true) {
+			if (ContainsPoint (node, curAcidPosition) == true) {
 				foreach (ClipperLib.PolyNode child in node.Childs) {
 					if (child.IsHole == true) {
-						if (ContainsEnemy (child, curAcidPosition) == true) {
-							holeContainEnemy = true;
+						if (ContainsPoint (child, curAcidPosition) == true) {
+							holeContainsAcid = true;
 							break;
 						}
 					}
 					
 				}
 
-				if(holeContainEnemy == false){
+				if(holeContainsAcid == false){
 				killAcid (_acids[i]);
 			}
 	
@@ -380,12 +380,12 @@ public class CutController : MonoBehaviour {
 	/// a square with edges at y 0 and 10 only the y 0 edge counts, giving 1. The half-open range
 	/// makes a shared corner count once.
 	/// </summary>
-	private bool ContainsEnemy(ClipperLib.PolyNode node, Vector3 enemyPosition){ 
-		ClipperLib.IntPoint enemyPoint;
-		enemyPoint.X = ClipperController.getForClipper (enemyPosition.x);
-		enemyPoint.Y = ClipperController.getForClipper (enemyPosition.y);
+	private bool ContainsPoint(ClipperLib.PolyNode node, Vector3 position){ 
+		ClipperLib.IntPoint point;
+		point.X = ClipperController.getForClipper (position.x);
+		point.Y = ClipperController.getForClipper (position.y);
 		int insideCount = 0;
-		int a,b,tmp;
+		int dy,leftX,rightX;
 
 		List<ClipperLib.IntPoint> contour = node.Contour; 
 		for (int i =0; i < contour.Count; i++) {
@@ -393,16 +393,16 @@ public class CutController : MonoBehaviour {
 					if (j == contour.Count) {
 						j = 0;
 							}
-					a = (contour [j].Y - contour [i].Y);
-					if (a == 0) {
+					dy = (contour [j].Y - contour [i].Y);
+					if (dy == 0) {
 				if (contour [j].X < contour [i].X) {
-							b = contour [j].X;
-							tmp = contour [i].X;
+							leftX = contour [j].X;
+							rightX = contour [i].X;
 						} else {
-							b = contour [i].X;
-							tmp = contour [j].X;
+							leftX = contour [i].X;
+							rightX = contour [j].X;
 						}
-					if (contour [i].Y <= enemyPoint.Y && enemyPoint.X > b && enemyPoint.X <= tmp) {
+					if (contour [i].Y <= point.Y && point.X > leftX && point.X <= rightX) {
 							insideCount++;
 						}
 				}

@@ -112,13 +112,11 @@ public class FieldController : MonoBehaviour
     /// </summary>
     private float calcTriangleSquare(Vector2 pnt1, Vector2 pnt2, Vector2 pnt3)
     {
-        float res = 0;
         float a = (pnt1 - pnt2).magnitude;
         float b = (pnt2 - pnt3).magnitude;
         float c = (pnt3 - pnt1).magnitude;
         float p = (a + b + c) / 2.0f;
-        res = Mathf.Sqrt(Mathf.Max(0f, p * (p - a) * (p - b) * (p - c)));
-        return res;
+        return Mathf.Sqrt(Mathf.Max(0f, p * (p - a) * (p - b) * (p - c)));
     }
 
     // Use this for initialization
@@ -255,9 +253,9 @@ public class FieldController : MonoBehaviour
 
         Material mat = GetComponent<MeshRenderer>().material;
 
-        MeshRenderer reFilt = inst.AddComponent<MeshRenderer>();
+        MeshRenderer meshRenderer = inst.AddComponent<MeshRenderer>();
 
-        reFilt.material = mat;
+        meshRenderer.material = mat;
 
         PolygonCollider2D polyCol = inst.AddComponent<PolygonCollider2D>();
 

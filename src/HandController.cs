@@ -68,7 +68,7 @@ public class HandController : MonoBehaviour {
 
   // Use this for initialization
   void Start () {
-    this.stateRenderer = GetComponent<SpriteRenderer>() as SpriteRenderer;    
+    this.stateRenderer = GetComponent<SpriteRenderer>();    
   }
 
   /// <summary>

@@ -204,143 +204,143 @@ public class InformationController : MonoBehaviour {
 	private void prepareScenarios() {
 		scenarios = new List<InfoScenario>(10);
 		// piece 0
-		InfoScenario tmp = new InfoScenario();
-		tmp.init();
+		InfoScenario newScenario = new InfoScenario();
+		newScenario.init();
 		// 99 s outlasts the last point at 97.5 s, so this piece stops when its points run out. The
 		// player normally leaves it earlier through switchNextScenarioPart.
-		tmp.totalTime = 99; // defines a period to keep scenario alive
+		newScenario.totalTime = 99; // defines a period to keep scenario alive
 		// disable control commands
-		tmp.addPoint(0, "EnableOnlyCommands", 0, 0, "LEFT", string.Empty);
+		newScenario.addPoint(0, "EnableOnlyCommands", 0, 0, "LEFT", string.Empty);
 		// info scenario
-		tmp.addPoint(0.5f, "ShowMessage", -3, 0, "SWIPE LEFT", "TO GO LEFT");
-		tmp.addPoint(1f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(1.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(2.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(6f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(6.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(7.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(11f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(11.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(12.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(16f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(16.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(17.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(21f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(21.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(22.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(26f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(26.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(27.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(31f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(31.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(32.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(36f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(36.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(37.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(41f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(41.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(42.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(46f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(46.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(47.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(51f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(51.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(52.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(56f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(56.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(57.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(61f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(61.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(62.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(66f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(66.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(67.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(71f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(71.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(72.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(76f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(76.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(77.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(81f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(81.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(82.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(86f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(86.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(87.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(91f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(91.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(92.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(96f, "ShowHand", 5, -1, string.Empty, string.Empty);
-		tmp.addPoint(96.5f, "Swipe", -2, 0, string.Empty, string.Empty);
-		tmp.addPoint(97.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		scenarios.Add(tmp);
+		newScenario.addPoint(0.5f, "ShowMessage", -3, 0, "SWIPE LEFT", "TO GO LEFT");
+		newScenario.addPoint(1f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(1.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(2.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(6f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(6.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(7.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(11f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(11.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(12.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(16f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(16.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(17.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(21f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(21.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(22.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(26f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(26.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(27.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(31f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(31.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(32.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(36f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(36.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(37.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(41f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(41.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(42.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(46f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(46.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(47.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(51f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(51.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(52.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(56f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(56.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(57.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(61f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(61.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(62.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(66f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(66.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(67.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(71f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(71.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(72.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(76f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(76.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(77.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(81f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(81.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(82.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(86f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(86.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(87.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(91f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(91.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(92.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(96f, "ShowHand", 5, -1, string.Empty, string.Empty);
+		newScenario.addPoint(96.5f, "Swipe", -2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(97.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		scenarios.Add(newScenario);
 
 		// piece 1
-		tmp = new InfoScenario();
-		tmp.init();
-		tmp.totalTime = 18.5f;
+		newScenario = new InfoScenario();
+		newScenario.init();
+		newScenario.totalTime = 18.5f;
 		// Clears the hand and message left over from the previous piece before this piece shows
 		// its own.
-		tmp.addPoint(0, "DismissHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(0.2f, "HideMessage", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(0, "DismissHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(0.2f, "HideMessage", 0, 0, string.Empty, string.Empty);
 		// disable control commands
-		tmp.addPoint(0, "EnableOnlyCommands", 0, 0, "RIGHT", "STOP");
+		newScenario.addPoint(0, "EnableOnlyCommands", 0, 0, "RIGHT", "STOP");
 		// info scenario
-		tmp.addPoint(1f, "ShowMessage", -3, 0, "SWIPE TO GO RIGHT", "THEN TAP TO STOP");
-		tmp.addPoint(1.5f, "ShowHand", 3, -1, string.Empty, string.Empty);
-		tmp.addPoint(2f, "Swipe", 2, 0, string.Empty, string.Empty);
-		tmp.addPoint(3f, "Tap", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(3.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(6.5f, "ShowHand", 3, -1, string.Empty, string.Empty);
-		tmp.addPoint(7f, "Swipe", 2, 0, string.Empty, string.Empty);
-		tmp.addPoint(8f, "Tap", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(8.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(11.5f, "ShowHand", 3, -1, string.Empty, string.Empty);
-		tmp.addPoint(12f, "Swipe", 2, 0, string.Empty, string.Empty);
-		tmp.addPoint(13f, "Tap", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(13.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(16.5f, "ShowHand", 3, -1, string.Empty, string.Empty);
-		tmp.addPoint(17f, "Swipe", 2, 0, string.Empty, string.Empty);
-		tmp.addPoint(18f, "Tap", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(18.5f, "HideHand", 0, 0, string.Empty, string.Empty);
-		scenarios.Add(tmp);
+		newScenario.addPoint(1f, "ShowMessage", -3, 0, "SWIPE TO GO RIGHT", "THEN TAP TO STOP");
+		newScenario.addPoint(1.5f, "ShowHand", 3, -1, string.Empty, string.Empty);
+		newScenario.addPoint(2f, "Swipe", 2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(3f, "Tap", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(3.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(6.5f, "ShowHand", 3, -1, string.Empty, string.Empty);
+		newScenario.addPoint(7f, "Swipe", 2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(8f, "Tap", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(8.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(11.5f, "ShowHand", 3, -1, string.Empty, string.Empty);
+		newScenario.addPoint(12f, "Swipe", 2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(13f, "Tap", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(13.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(16.5f, "ShowHand", 3, -1, string.Empty, string.Empty);
+		newScenario.addPoint(17f, "Swipe", 2, 0, string.Empty, string.Empty);
+		newScenario.addPoint(18f, "Tap", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(18.5f, "HideHand", 0, 0, string.Empty, string.Empty);
+		scenarios.Add(newScenario);
 
 		// piece 2
-		tmp = new InfoScenario();
-		tmp.init();
-		tmp.totalTime = 13.5f;
-		tmp.addPoint(0, "DismissHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(0.2f, "HideMessage", 0, 0, string.Empty, string.Empty);
+		newScenario = new InfoScenario();
+		newScenario.init();
+		newScenario.totalTime = 13.5f;
+		newScenario.addPoint(0, "DismissHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(0.2f, "HideMessage", 0, 0, string.Empty, string.Empty);
 		// vectorInfo.y is -3 and line2 is "<", so the next piece starts once the player's y drops
 		// below -3.
-		tmp.addPoint(0, "SetListenPlayer", 0f, -3, string.Empty, "<");
+		newScenario.addPoint(0, "SetListenPlayer", 0f, -3, string.Empty, "<");
 		// disable control commands
-		tmp.addPoint(0, "EnableOnlyCommands", 0, 0, "DOWN", "STOP");
+		newScenario.addPoint(0, "EnableOnlyCommands", 0, 0, "DOWN", "STOP");
 		// info scenario
-		tmp.addPoint(1f, "ShowMessage", -3, 0, "SWIPE DOWN", "TO START CUTTING");
-		tmp.addPoint(1.5f, "ShowHand", 3, 0, string.Empty, string.Empty);
-		tmp.addPoint(2f, "Swipe", 0, -1.5f, string.Empty, string.Empty);
-		tmp.addPoint(3f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(6.5f, "ShowHand", 3, 0, string.Empty, string.Empty);
-		tmp.addPoint(7f, "Swipe", 0, -1.5f, string.Empty, string.Empty);
-		tmp.addPoint(8f, "HideHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(11.5f, "ShowHand", 3, 0, string.Empty, string.Empty);
-		tmp.addPoint(12f, "Swipe", 0, -1.5f, string.Empty, string.Empty);
-		tmp.addPoint(13f, "HideHand", 0, 0, string.Empty, string.Empty);
-		scenarios.Add(tmp);
+		newScenario.addPoint(1f, "ShowMessage", -3, 0, "SWIPE DOWN", "TO START CUTTING");
+		newScenario.addPoint(1.5f, "ShowHand", 3, 0, string.Empty, string.Empty);
+		newScenario.addPoint(2f, "Swipe", 0, -1.5f, string.Empty, string.Empty);
+		newScenario.addPoint(3f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(6.5f, "ShowHand", 3, 0, string.Empty, string.Empty);
+		newScenario.addPoint(7f, "Swipe", 0, -1.5f, string.Empty, string.Empty);
+		newScenario.addPoint(8f, "HideHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(11.5f, "ShowHand", 3, 0, string.Empty, string.Empty);
+		newScenario.addPoint(12f, "Swipe", 0, -1.5f, string.Empty, string.Empty);
+		newScenario.addPoint(13f, "HideHand", 0, 0, string.Empty, string.Empty);
+		scenarios.Add(newScenario);
 
 		// piece 3 - FINISH
-		tmp = new InfoScenario();
-		tmp.init();
-		tmp.totalTime = 3f;
-		tmp.addPoint(0, "DismissHand", 0, 0, string.Empty, string.Empty);
-		tmp.addPoint(0.2f, "HideMessage", 0, 0, string.Empty, string.Empty);
+		newScenario = new InfoScenario();
+		newScenario.init();
+		newScenario.totalTime = 3f;
+		newScenario.addPoint(0, "DismissHand", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(0.2f, "HideMessage", 0, 0, string.Empty, string.Empty);
 		// enable all control commands
-		tmp.addPoint(0f, "EnableAllCommands", 0, 0, string.Empty, string.Empty);
+		newScenario.addPoint(0f, "EnableAllCommands", 0, 0, string.Empty, string.Empty);
 		// final scenario
-		tmp.addPoint(1, "ShowMessage", 0, 0, "NOW YOU ARE", "GOOD TO GO!");
-		tmp.addPoint(2.5f, "HideMessage", 0, 0, string.Empty, string.Empty);
-		scenarios.Add(tmp);
+		newScenario.addPoint(1, "ShowMessage", 0, 0, "NOW YOU ARE", "GOOD TO GO!");
+		newScenario.addPoint(2.5f, "HideMessage", 0, 0, string.Empty, string.Empty);
+		scenarios.Add(newScenario);
 	}
 
 }

@@ -50,11 +50,11 @@ public class TouchGesturesReceiver : MonoBehaviour
 		{
 			dpi_current = Screen.dpi;
 
-			// Screen.dpi returns 0 when unknown; 240 matches dpi_initial so the threshold keeps
+			// Screen.dpi returns 0 when unknown; falling back to dpi_initial keeps the threshold at
 			// its base value.
 			if( dpi_current == 0 )
 			{
-				dpi_current = 240;
+				dpi_current = dpi_initial;
 			}
 		}
 
@@ -168,15 +168,15 @@ public class TouchGesturesReceiver : MonoBehaviour
 	}
 
 
-	private bool recognize ( Vector2 flickNormalized )
+	private bool recognize ( Vector2 flickDelta )
 	{
 		// Dominant axis wins; an exact diagonal counts as vertical.
-		float absX = Mathf.Abs( flickNormalized.x );
-		float absY = Mathf.Abs( flickNormalized.y );
+		float absX = Mathf.Abs( flickDelta.x );
+		float absY = Mathf.Abs( flickDelta.y );
 
 		if( absY >= absX )
 		{
-			if( flickNormalized.y > 0 )
+			if( flickDelta.y > 0 )
 			{
 				lastCommand = PlayerController.MovingCommand.Up;
 			}
@@ -187,7 +187,7 @@ public class TouchGesturesReceiver : MonoBehaviour
 		}
 		else
 		{
-			if( flickNormalized.x > 0 )
+			if( flickDelta.x > 0 )
 			{
 				lastCommand = PlayerController.MovingCommand.Right;
 			}
