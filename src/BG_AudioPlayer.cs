@@ -20,16 +20,11 @@ public class BG_AudioPlayer : MonoBehaviour {
 
 	// Use this for initialization
 	public void Start () {
-
-	    bool BGMplay = false;
-
-        BGMplay = DataHolder.getInstance().playMusic;
-
-	    if (BGMplay)
+	    if (DataHolder.getInstance().playMusic)
 	    {
 	        if (audioClips.Length > 0)
 	        {
-                PlayClip(0);
+                PlayClip(DataHolder.MUSIC_TYPE.BACKGROUND);
 	        }
 	    }
         else

@@ -38,9 +38,9 @@ public class BMGUIController : MonoBehaviour {
 		if (manager.levelInfo.current_percentage != percentage) {
 			percentage = manager.levelInfo.current_percentage; needUpdate = true;
 		}
-		string _nt = timer.getThisTimeStr ();
-		if (_nt != timeStr) {
-			timeStr = _nt; needUpdate = true;
+		string newTimeStr = timer.getThisTimeStr ();
+		if (newTimeStr != timeStr) {
+			timeStr = newTimeStr; needUpdate = true;
 		}
 	}
 
@@ -63,9 +63,9 @@ public class BMGUIController : MonoBehaviour {
 						playerController.lightning(3);
 					}
 					float green = Mathf.Lerp(0.81960785f,0, (float)curAlert/10);
-					Color tC = clockMesh.color;
-					tC.g = green;
-					clockMesh.color = tC;
+					Color clockColor = clockMesh.color;
+					clockColor.g = green;
+					clockMesh.color = clockColor;
 
 					clockTransform.position = ctInitialPosition + deltaPosition*curAlert;
 					clockTransform.localScale = ctInitialScale + deltaScale*curAlert;
@@ -75,9 +75,9 @@ public class BMGUIController : MonoBehaviour {
 			else{
 				// Colour, position and scale are restored once, when the alert ends.
 				if(prevAlertLevel > 0){
-					Color tC = clockMesh.color;
-					tC.g = 0.81960785f;
-					clockMesh.color = tC;
+					Color clockColor = clockMesh.color;
+					clockColor.g = 0.81960785f;
+					clockMesh.color = clockColor;
 					clockTransform.position = ctInitialPosition;
 					clockTransform.localScale = ctInitialScale;
 					prevAlertLevel = 0;

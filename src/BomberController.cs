@@ -102,15 +102,15 @@ public class BomberController : MonoBehaviour {
     void calculate() {
 
         int count = Physics2D.OverlapAreaNonAlloc(bombCenter + upperRightCornerSmall, bombCenter - upperRightCornerSmall, result_colliders, 1<<12 | 1<<16);
-        int countn = 0;
+        int cuttableCount = 0;
         for (int i = 0; i < count; ++i) {
             Collider2D collider = result_colliders[i];
             // Pieces tagged with initTag are excluded; if only those are hit, nothing is cut and
             // the player is not hurt.
-            if (!collider.tag.Equals(initTag)) countn++;
+            if (!collider.tag.Equals(initTag)) cuttableCount++;
         }
 
-        if(countn == 0) return;
+        if(cuttableCount == 0) return;
 
         tryHitPlayer();
 
@@ -141,14 +141,14 @@ public class BomberController : MonoBehaviour {
 
     void calculateNewBorder(Collider2D [] colliders, int count) {
 
-        int countN = 0;
+        int cuttableCount = 0;
 
         clipperController.prepareForBomber();
 
         for(int i = 0; i < count; ++i) {
             Collider2D collider = colliders[i];
             if(!collider.tag.Equals(initTag)) {
-                countN++;
+                cuttableCount++;
                 if(collider.gameObject.layer == 12) {
                     PathNode.getColliderRect((BoxCollider2D)collider, ref tempRect);
                     clipperController.addObjectToList(tempRect);
@@ -159,7 +159,7 @@ public class BomberController : MonoBehaviour {
             }
         }
 
-        if(countN > 0) {
+        if(cuttableCount > 0) {
 
             // Four strips one collider width thick along the square's top, right, bottom and left
             // edges; each is reduced by the existing pieces so only uncovered stretches become new
@@ -235,10 +235,10 @@ public class BomberController : MonoBehaviour {
 
             bomber_result = clipperController.getBomberResult();
 
-            List<PolyNode> temp = bomber_result.Childs;
+            List<PolyNode> pieces = bomber_result.Childs;
 
-            for(int i = 0; i < temp.Count; i++) {
-                List<IntPoint> contour = temp[i].Contour;
+            for(int i = 0; i < pieces.Count; i++) {
+                List<IntPoint> contour = pieces[i].Contour;
                 clipperController.addMergePiece(contour);
 
                 // The area of each removed contour is found by triangulating it and summing
@@ -340,14 +340,14 @@ public class BomberController : MonoBehaviour {
     /// pooled parts, which are rotated 90 degrees when taller than wide; for existing parts the
     /// current angle decides.
     /// </summary>
-    void reconfigurePathPart(BoxCollider2D _collider, PolyNode bomber_result, bool newly) {
+    void reconfigurePathPart(BoxCollider2D _collider, PolyNode piece, bool newly) {
 
 
 
 
         float x_value, y_value;
 
-        List<IntPoint> contour = bomber_result.Contour;
+        List<IntPoint> contour = piece.Contour;
 
         IntPoint intPoint = contour[0];
         x_value = ClipperController.getRounded(intPoint.X);
@@ -356,7 +356,7 @@ public class BomberController : MonoBehaviour {
         Vector2 max = new Vector2(x_value, y_value);
         Vector2 min = new Vector2(x_value, y_value);
 
-        Vector2 size = Vector2.zero;
+        Vector2 extent = Vector2.zero;
 
         for (int j = 1; j < contour.Count; j++) {
             intPoint = contour[j];
@@ -371,17 +371,17 @@ public class BomberController : MonoBehaviour {
 
 
 
-        size = max - min;
+        extent = max - min;
 
-        bool isLarger = false;
+        bool isVertical = false;
         Quaternion rot = _collider.transform.rotation;
 
         Vector3 eulerAngles = rot.eulerAngles;
 
         if(newly) {
 
-            if (Mathf.Abs(size.y) > Mathf.Abs(size.x)) {
-                isLarger = true;
+            if (Mathf.Abs(extent.y) > Mathf.Abs(extent.x)) {
+                isVertical = true;
                 eulerAngles.z = 90;
                 rot.eulerAngles = eulerAngles;
 
@@ -392,7 +392,7 @@ public class BomberController : MonoBehaviour {
             // An angle not a multiple of 180 (e.g. 90 gives 0.5) means the part is vertical, so
             // its length is taken from the y extent.
             float angleZ = eulerAngles.z / 180;
-            if (Mathf.Abs(Mathf.Round(angleZ) - angleZ) > 0.00001f) isLarger = true;
+            if (Mathf.Abs(Mathf.Round(angleZ) - angleZ) > 0.00001f) isVertical = true;
 
         }
 
@@ -401,8 +401,7 @@ public class BomberController : MonoBehaviour {
         _collider.transform.position = (max + min) * 0.5f;
 
         Vector3 scale = _collider.transform.localScale;
-        float temp = isLarger ? size.y : size.x;
-        scale.x = temp;
+        scale.x = isVertical ? extent.y : extent.x;
         // Thickness stays fixed at the collider width; only the length follows the contour.
         scale.y = PathNode.colliderWidth;
         _collider.transform.localScale = scale;
@@ -422,7 +421,7 @@ public class BomberController : MonoBehaviour {
     /// Rebuilds a hole's polygon collider and mesh from the contour; nested holes are first joined
     /// into one outline by cutHoles.
     /// </summary>
-    void reconfigureHole(PolygonCollider2D _collider, PolyNode bomber_result) {
+    void reconfigureHole(PolygonCollider2D _collider, PolyNode piece) {
 
         triangulator.Clear();
 
@@ -431,12 +430,12 @@ public class BomberController : MonoBehaviour {
 
         List<IntPoint> contour;
 
-        List<int> cutHolesIndicies = new List<int>(20);
-        if(bomber_result.ChildCount > 0) {
-            contour = clipperController.cutHoles(bomber_result, cutHolesIndicies);
+        List<int> cutHoleIndices = new List<int>(20);
+        if(piece.ChildCount > 0) {
+            contour = clipperController.cutHoles(piece, cutHoleIndices);
         }
         else {
-            contour = bomber_result.Contour;
+            contour = piece.Contour;
         }
 
         for (int i = 0; i < contour.Count; i++) {
@@ -449,7 +448,7 @@ public class BomberController : MonoBehaviour {
             // Points at the cut indices are shifted by 0.001 so duplicate bridge points are
             // distinct for triangulation; the offset is removed again for the collider and mesh
             // vertices.
-            if(cutHolesIndicies.Contains(i)) {
+            if(cutHoleIndices.Contains(i)) {
                 vector.x += 0.001f;
             }
 
@@ -458,28 +457,28 @@ public class BomberController : MonoBehaviour {
 
 
         int pointsCount = triangulator.getPointsCount();
-        Vector2[] points2 = new Vector2[pointsCount];
+        Vector2[] points = new Vector2[pointsCount];
 
         for(int i = 0; i < pointsCount; i++) {
             Vector2 point = triangulator.getPointAt(i);
-            if(cutHolesIndicies.Contains(i)) {
+            if(cutHoleIndices.Contains(i)) {
                 point.x -= 0.001f;
             }
-            points2[i].Set(point.x, point.y);
+            points[i].Set(point.x, point.y);
         }
-        _collider.points = points2;
+        _collider.points = points;
 
-        Vector3[] triangle_path_temp3 = new Vector3[pointsCount];
+        Vector3[] vertices = new Vector3[pointsCount];
         for(int i=0; i<pointsCount; i++) {
             Vector2 point = triangulator.getPointAt(i);
-            if(cutHolesIndicies.Contains(i)) {
+            if(cutHoleIndices.Contains(i)) {
                 point.x -= 0.001f;
             }
-            triangle_path_temp3[i].Set(point.x, point.y, 0.1f);
+            vertices[i].Set(point.x, point.y, 0.1f);
         }
 
-        mesh.vertices = triangle_path_temp3;
-        mesh.uv = points2;
+        mesh.vertices = vertices;
+        mesh.uv = points;
 
         int[] indices = triangulator.Triangulate();
         mesh.triangles = indices;
@@ -487,20 +486,20 @@ public class BomberController : MonoBehaviour {
         mesh.colors = null;
     }
 
-    void addPathPart(PolyNode bomber_result) {
+    void addPathPart(PolyNode piece) {
         GameObject part = pathPartPool.GetItem();
         part.SetActive(true);
         part.transform.parent = pathPartsParent;
         part.transform.position = Vector3.zero;
         // Pooled parts expect a child named "PP 1" carrying the box collider.
-        reconfigurePathPart((BoxCollider2D)part.transform.FindChild("PP 1").collider2D, bomber_result, true);
+        reconfigurePathPart((BoxCollider2D)part.transform.FindChild("PP 1").collider2D, piece, true);
     }
 
-    void addHole(PolyNode bomber_result) {
+    void addHole(PolyNode piece) {
         GameObject part = holePool.GetItem();
         part.SetActive(true);
         part.transform.parent = holePartsParent;
         part.transform.position = Vector3.zero;
-        reconfigureHole((PolygonCollider2D)part.collider2D, bomber_result);
+        reconfigureHole((PolygonCollider2D)part.collider2D, piece);
     }
 }

@@ -17,7 +17,7 @@ public class PathNode: MonoBehaviour
 	/// </summary>
 	private Vector3 _forward = Vector3.zero;
 	private float addOffset = 1f;
-	private static Vector3 tempDelta = new Vector3(0.01f, 0.01f, 0);
+	private static Vector3 gizmoLineOffset = new Vector3(0.01f, 0.01f, 0);
 	public static float colliderWidth = 0.1f;
 
 	public void setNextNode(PathNode inNextNode)
@@ -240,30 +240,30 @@ public class PathNode: MonoBehaviour
 		tempGameObject.transform.position = transform.position + Vector3.right * addOffset;
 		tempGameObject.transform.localScale = transform.localScale;
 		
-		PathNode tempCN = tempGameObject.GetComponent<PathNode>();  
+		PathNode newNode = tempGameObject.GetComponent<PathNode>();  
 		// The clone copied this node's collider references; they are cleared so AddColliders
 		// cannot destroy colliders that belong to this node.
-		tempCN.pathCollider = null;
-		tempCN.pathColliderTrigger = null;
-		if(tempCN){
+		newNode.pathCollider = null;
+		newNode.pathColliderTrigger = null;
+		if(newNode){
 			if(nextNode)
 			{
-				nextNode.previousNode = tempCN;							
-				tempCN.setNextNode(nextNode);
-				tempCN.previousNode = this;
+				nextNode.previousNode = newNode;							
+				newNode.setNextNode(nextNode);
+				newNode.previousNode = this;
 				// Renumbering begins at the clone with this node's index, so the clone gets
 				// index+1 and every node after it shifts up by one.
-				tempCN.renameSubsequent(gameObject, index);
-				tempCN.AddColliders(pathColliderEnabled, triggerLayer);
+				newNode.renameSubsequent(gameObject, index);
+				newNode.AddColliders(pathColliderEnabled, triggerLayer);
 			}
 			else
 			{
-				tempCN.index = index + 1;
-				tempGameObject.name="CN" + tempCN.index;
+				newNode.index = index + 1;
+				tempGameObject.name="CN" + newNode.index;
 			}
 			
-			setNextNode(tempCN);
-			tempCN.previousNode = this;
+			setNextNode(newNode);
+			newNode.previousNode = this;
 		}
 		return tempGameObject;
 	}
@@ -297,14 +297,12 @@ public class PathNode: MonoBehaviour
 			GameObject tempObject = nextNode.gameObject;
 			if(nextNode.pathCollider != null)
 			{
-				GameObject tempCollider = nextNode.pathCollider.gameObject;
-				DestroyImmediate(tempCollider);
+				DestroyImmediate(nextNode.pathCollider.gameObject);
 			}
 			
 			if(nextNode.pathColliderTrigger != null)
 			{
-				GameObject tempCollider = nextNode.pathColliderTrigger.gameObject;
-				DestroyImmediate(tempCollider);
+				DestroyImmediate(nextNode.pathColliderTrigger.gameObject);
 			}
 			setNextNode(nextNode.nextNode);
 			if(nextNode){
@@ -339,8 +337,8 @@ public class PathNode: MonoBehaviour
         // Requires both neighbours, so this must not be called on the first or last node.
         Vector3 forwardPrevious = previousNode.forward;
         Vector3 forwardNext = nextNode.forward;
-        GameObject wallColider = ((Transform)Instantiate(wallPrefab)).gameObject;
-        wallColider.transform.parent = wallsParent.transform;
+        GameObject wall = ((Transform)Instantiate(wallPrefab)).gameObject;
+        wall.transform.parent = wallsParent.transform;
 
         float segments = 2.0f;
         Vector3 forwardCurrent = nextNode.transform.position - transform.position;
@@ -353,18 +351,18 @@ public class PathNode: MonoBehaviour
         bool leftOuterCorner = Vector3.Dot(-forwardPrevious, normalToCurrent) > 0;
         bool rightOuterCorner = Vector3.Dot(normalToCurrent, forwardNext) > 0;
 
-        float parralelThickness = 0;        
+        float parallelThickness = 0;        
         Vector3 correction = Vector3.zero;
 
         // Outer corners on both sides shrink the wall by one width, inner corners on both sides
         // grow it by 2*segments+1 widths, and a mixed pair adds segments widths and shifts the
         // wall toward the inner end.
         if(leftOuterCorner && rightOuterCorner) {
-            parralelThickness = (-colliderWidth);
+            parallelThickness = (-colliderWidth);
         } else if(!leftOuterCorner && !rightOuterCorner) {
-            parralelThickness = colliderWidth * (segments + segments + 1);
+            parallelThickness = colliderWidth * (segments + segments + 1);
         } else {
-            parralelThickness = colliderWidth * segments;
+            parallelThickness = colliderWidth * segments;
             if(leftOuterCorner) {
                 correction = forwardCurrent.normalized * (colliderWidth * (1 + .5f*(segments - 1)));
             } else {
@@ -372,14 +370,14 @@ public class PathNode: MonoBehaviour
             }
         }
 
-        Vector3 tempVector = wallColider.transform.localScale;
-        tempVector.Set( forwardCurrent.x == 0? colliderWidth * segments: parralelThickness + Mathf.Abs(forwardCurrent.x),
-                        forwardCurrent.y == 0? colliderWidth * segments: parralelThickness + Mathf.Abs(forwardCurrent.y),
+        Vector3 tempVector = wall.transform.localScale;
+        tempVector.Set( forwardCurrent.x == 0? colliderWidth * segments: parallelThickness + Mathf.Abs(forwardCurrent.x),
+                        forwardCurrent.y == 0? colliderWidth * segments: parallelThickness + Mathf.Abs(forwardCurrent.y),
                         0);
-        wallColider.transform.localScale = tempVector;
+        wall.transform.localScale = tempVector;
 
-        Vector3 tempVector2 = .5f * (nextNode.transform.position + transform.position);
-        wallColider.transform.position = tempVector2 + normalToCurrent + correction;
+        Vector3 midpoint = .5f * (nextNode.transform.position + transform.position);
+        wall.transform.position = midpoint + normalToCurrent + correction;
 
     }
 
@@ -400,11 +398,11 @@ public class PathNode: MonoBehaviour
 		Gizmos.DrawWireSphere(transform.position, 0.5f);
 		if(nextNode ){
 			Gizmos.color = Color.green;
-			Gizmos.DrawLine(transform.position + tempDelta, nextNode.transform.position + tempDelta);
+			Gizmos.DrawLine(transform.position + gizmoLineOffset, nextNode.transform.position + gizmoLineOffset);
 		}
 		if(previousNode ){
 			Gizmos.color = Color.red;
-			Gizmos.DrawLine(transform.position - tempDelta, previousNode.transform.position - tempDelta);
+			Gizmos.DrawLine(transform.position - gizmoLineOffset, previousNode.transform.position - gizmoLineOffset);
 		}
 		
 	}

@@ -93,8 +93,7 @@ public class PathOfNodes : MonoBehaviour {
 		if(length > 2){
 			// Deleting from the far end down to index 2 keeps the first three nodes.
 			for(int i = length - 2; i >= 2; --i){
-				PathNode tempCN = this[i];
-				tempCN.DeleteNext();
+				this[i].DeleteNext();
 			}
 			end = this[2];
 			length = 3;

@@ -732,8 +732,8 @@ public class PlayerController : MonoBehaviour
 		manager.explode( transform.position.x, transform.position.y );
 	}
 
-	public void lightning ( int i ) 
+	public void lightning ( int loops ) 
 	{
-		lightningController.startLightning( i );
+		lightningController.startLightning( loops );
 	}
 }
