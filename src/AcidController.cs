@@ -88,14 +88,14 @@ public class AcidController : MonoBehaviour {
 		gameObject.SetActive (false);
 		relatedPath.gameObject.SetActive (false);
 		// Stays 1 for any type not listed, such as None.
-		int s = 1;
+		int score = 1;
 		switch (type) {
-			case AcidInfo.AcidType.Small: s = 5;  break;
-			case AcidInfo.AcidType.Horizontal: s = 10; break;
-			case AcidInfo.AcidType.Vertical: s = 10; break;
-			case AcidInfo.AcidType.Large:  s = 20; break;
+			case AcidInfo.AcidType.Small: score = 5;  break;
+			case AcidInfo.AcidType.Horizontal: score = 10; break;
+			case AcidInfo.AcidType.Vertical: score = 10; break;
+			case AcidInfo.AcidType.Large:  score = 20; break;
 		}
-		man.addScore (s);
-		man.popup("+"+s, initialPosition.x, initialPosition.y);
+		man.addScore (score);
+		man.popup("+"+score, initialPosition.x, initialPosition.y);
 	}
 }

@@ -31,17 +31,18 @@ public class AmoebaController : MonoBehaviour {
 	private float limitYAbs = 7.0f;
 
 	// Use this for initialization
-	public void init (bool top, ObjectsPool amoebasPool, int level, float scal) {
+	public void init (bool top, ObjectsPool amoebasPool, int level, float scaleFactor) {
 		// Larger microbes get a slower tail cycle; FixedUpdate restores 0.5 before pooling so the
 		// scale does not compound on reuse.
-		cycleTime *= scal;
+		cycleTime *= scaleFactor;
 		parentPool = amoebasPool;
 
 		Vector3 pos = transform.position;
 		Vector2 vel = Vector3.zero;
-		// Vertical speed range, e.g. scal 2 gives 0.25..1.8, scal 0.5 gives 0.4..2.4.
-		float minY = Mathf.Min(0.5f/scal, 0.4f);
-		float maxY = Mathf.Max(1.2f/scal, 1.8f);
+		// Vertical speed range, e.g. scaleFactor 2 gives 0.25..1.8, scaleFactor 0.5 gives
+		// 0.4..2.4.
+		float minY = Mathf.Min(0.5f/scaleFactor, 0.4f);
+		float maxY = Mathf.Max(1.2f/scaleFactor, 1.8f);
 		if (top) {
 			pos.y = limitYAbs-0.5f;
 			vel.y = Random.Range (-1.0f*maxY, -1.0f*minY);
@@ -71,9 +72,7 @@ public class AmoebaController : MonoBehaviour {
 
 	void FixedUpdate() {
 		if (Mathf.Abs(transform.position.y) > limitYAbs) {
-			Vector3 sc = transform.localScale;
-			sc = Vector3.one;
-			transform.localScale = sc;
+			transform.localScale = Vector3.one;
 			cycleTime = 0.5f;
 			parentPool.ReturnItem(this.gameObject);
 		}

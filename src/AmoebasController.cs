@@ -26,14 +26,14 @@ public class AmoebasController : MonoBehaviour {
 	}
 
 	void emitAmoeba() {
-		// Integer Range excludes the upper bound, so pref is 1..7.
-		float pref = Random.Range(1, 8);
-		bool top = pref > 4 ? true : false;
-		bool pool1 = (pref == 2 || pref == 4 || pref == 6 || pref == 8) ? true : false;
+		// Integer Range excludes the upper bound, so roll is 1..7.
+		float roll = Random.Range(1, 8);
+		bool top = roll > 4 ? true : false;
+		bool pool1 = (roll == 2 || roll == 4 || roll == 6 || roll == 8) ? true : false;
 		int level = Random.Range(1,200);
 		GameObject item = null;
 		AmoebaController amoebaController;
-		float scal = Random.Range(0.5f, 2.0f);
+		float scaleFactor = Random.Range(0.5f, 2.0f);
 		Vector3 scale = Vector3.one;
 
 		if (pool1) {
@@ -41,15 +41,15 @@ public class AmoebasController : MonoBehaviour {
 			if (amoebasPool1.avaialble <= 1) return;
 			item = amoebasPool1.GetItem();
 
-			// Scale is set after activation and before init, since init reads scal for speed and
-			// tail timing.
+			// Scale is set after activation and before init, since init reads scaleFactor for speed
+			// and tail timing.
 			item.transform.parent = transform;
 			item.SetActive(true);
 
-			scale *= scal;
+			scale *= scaleFactor;
 			item.transform.localScale = scale;
 			amoebaController = item.GetComponent<AmoebaController>();
-			amoebaController.init(top, amoebasPool1, level, scal);
+			amoebaController.init(top, amoebasPool1, level, scaleFactor);
 		} else {
 			if (amoebasPool2.avaialble <= 1) return;
 			item = amoebasPool2.GetItem();
@@ -57,10 +57,10 @@ public class AmoebasController : MonoBehaviour {
 			item.transform.parent = transform;
 			item.SetActive(true);
 
-			scale *= scal;
+			scale *= scaleFactor;
 			item.transform.localScale = scale;
 			amoebaController = item.GetComponent<AmoebaController>();
-			amoebaController.init(top, amoebasPool2, level, scal);
+			amoebaController.init(top, amoebasPool2, level, scaleFactor);
 		}
 	}
 }

@@ -147,8 +147,7 @@ public class ClipperController {
 
     public void LogNode(PolyNode node, int indent)
     {
-        List<IntPoint> nodeResult = node.Contour;
-        LogResult(nodeResult, indent);
+        LogResult(node.Contour, indent);
 
         for (int iChild = 0; iChild < node.ChildCount; iChild++)
         {
@@ -275,9 +274,7 @@ public class ClipperController {
     /// </summary>
     public static int getForClipper(float value)
     {
-        int result = Mathf.RoundToInt(value * 1000);
-
-        return result;
+        return Mathf.RoundToInt(value * 1000);
     }
     
     /// <summary>
@@ -466,28 +463,28 @@ public class ClipperController {
     /// Returns the index of the highest horizontal edge start. If several share the top Y, the
     /// first one wins because the comparison is strict.
     /// </summary>
-    private int addToDictionary(Dictionary<int, List<EdgeDescription>> edgeDict, PolyNode child, bool onlyGetUpper)
+    private int addToDictionary(Dictionary<int, List<EdgeDescription>> edgeDict, PolyNode node, bool onlyGetUpper)
     {
-        List<IntPoint> childContour = child.Contour;
+        List<IntPoint> contour = node.Contour;
         int contourInd = 0;
         int upperPointY = int.MinValue;
         int iFrom = 0, iTo = 1;
 
         bool horizEdge = false;
         
-        if (childContour[iFrom].Y == childContour[iTo].Y)
+        if (contour[iFrom].Y == contour[iTo].Y)
         {
             horizEdge = true;
         }
 
 
-        for (iFrom = 0; iFrom < childContour.Count; iFrom++)
+        for (iFrom = 0; iFrom < contour.Count; iFrom++)
         {
             if (horizEdge)
             {
                 iTo = iFrom+1;
                 
-                if (iTo>=childContour.Count) {
+                if (iTo>=contour.Count) {
                     iTo = 0;
                 }
                 
@@ -496,15 +493,15 @@ public class ClipperController {
                     EdgeDescription newEdge = new EdgeDescription();
         
                     // fromX is always the smaller X, so a span test needs no direction check.
-                    if (childContour[iFrom].X <= childContour[iTo].X)
+                    if (contour[iFrom].X <= contour[iTo].X)
                     {
-                        newEdge.fromX = childContour[iFrom].X;
-                        newEdge.toX = childContour[iTo].X;
+                        newEdge.fromX = contour[iFrom].X;
+                        newEdge.toX = contour[iTo].X;
                     }
                     else
                     {
-                        newEdge.fromX = childContour[iTo].X;
-                        newEdge.toX = childContour[iFrom].X;
+                        newEdge.fromX = contour[iTo].X;
+                        newEdge.toX = contour[iFrom].X;
                     }
         
                     // ind is the index of the edge start in the contour. Once the outer contour
@@ -514,21 +511,21 @@ public class ClipperController {
                     newEdge.ind = iFrom;
 
                     List<EdgeDescription> resultList;
-                    if (edgeDict.ContainsKey(childContour[iFrom].Y))
+                    if (edgeDict.ContainsKey(contour[iFrom].Y))
                     {
-                        resultList = edgeDict[childContour[iFrom].Y];
+                        resultList = edgeDict[contour[iFrom].Y];
                     }
                     else {
                         resultList = new List<EdgeDescription>();
-                        edgeDict.Add(childContour[iFrom].Y, resultList);
+                        edgeDict.Add(contour[iFrom].Y, resultList);
                     }
 
                     resultList.Add(newEdge);
                 }
 
-                if (upperPointY < childContour[iFrom].Y)
+                if (upperPointY < contour[iFrom].Y)
                 {
-                    upperPointY = childContour[iFrom].Y;
+                    upperPointY = contour[iFrom].Y;
                     contourInd = iFrom;
                 }
                 
@@ -738,12 +735,12 @@ public class ClipperController {
         
         for (int i = 0; i < pointsToMove.Count; i++)
         {
-            int ptoM = pointsToMove[i];
+            int pointIndex = pointsToMove[i];
             // A split point exactly at renumberFromIndex stays where it is, as the hole goes in
             // after it; a contact point there has the hole inserted before it and moves too.
-            if (ptoM > renumberFromIndex || (ptoM == renumberFromIndex && !splitted))
+            if (pointIndex > renumberFromIndex || (pointIndex == renumberFromIndex && !splitted))
             {
-                pointsToMove[i] = ptoM + holePointsToInc;
+                pointsToMove[i] = pointIndex + holePointsToInc;
             }
         }
     }
@@ -751,9 +748,9 @@ public class ClipperController {
     /// <summary>
     /// Inserts two equal points at Xcoord on the edge starting at index. Together they become the
     /// way in and the way out between the outline and the hole. Only the first of them is recorded
-    /// in tempPoints.
+    /// in pointsToMove.
     /// </summary>
-    private int splitEdge(List<IntPoint> result, int index, int Xcoord, List<int> tempPoints)
+    private int splitEdge(List<IntPoint> result, int index, int Xcoord, List<int> pointsToMove)
     {
         int newIndex = index + 1;
 
@@ -762,7 +759,7 @@ public class ClipperController {
         result.Insert(newIndex, new IntPoint(Xcoord, referencedPoint.Y));
         result.Insert(newIndex + 1, new IntPoint(Xcoord, referencedPoint.Y));
 
-        tempPoints.Add(newIndex);
+        pointsToMove.Add(newIndex);
         return newIndex;
     }
 
@@ -858,8 +855,8 @@ public class ClipperController {
         
         for (int i = 0; i < polygonCollider.points.Length; i++)
         {
-            Vector2 temp = polygonCollider.points[i];
-            result.Add(new IntPoint(getForClipper(temp.x), getForClipper(temp.y)));
+            Vector2 point = polygonCollider.points[i];
+            result.Add(new IntPoint(getForClipper(point.x), getForClipper(point.y)));
         }
 
         return result;
@@ -946,12 +943,12 @@ public class ClipperController {
     }
 
     /// <summary>
-    /// A type of 0 subtracts the clip areas. Any other value keeps only the overlap.
+    /// Intersect (0) subtracts the clip areas. Any other value keeps only the overlap.
     /// </summary>
     public bool executeBombAction(int type)
     {
         bool result = false;
-        if (type == 0)
+        if (type == BombAction.Intersect)
             result = bomberClipper.Execute(ClipType.ctDifference, bomber_result, PolyFillType.pftNonZero, PolyFillType.pftNonZero);
         else
             result = bomberClipper.Execute(ClipType.ctIntersection, bomber_result, PolyFillType.pftNonZero, PolyFillType.pftNonZero);

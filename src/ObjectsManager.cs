@@ -58,7 +58,7 @@ public class ObjectsManager : MonoBehaviour
 	
 	private int lifeBonusVal = 50;
 	
-	private ClipperController clipperConroller;
+	private ClipperController clipperController;
 	
 	public FieldTimer timer;
 	
@@ -155,7 +155,7 @@ public class ObjectsManager : MonoBehaviour
 			popupsList.Add(go.GetComponent<PopupMsgController>());
 		}
 		
-		clipperConroller = ClipperController.theOne;
+		clipperController = ClipperController.theOne;
 		
 		DataHolder dataHolder = DataHolder.getInstance();
 		
@@ -202,7 +202,7 @@ public class ObjectsManager : MonoBehaviour
 				path.Add(new IntPoint(ClipperController.getForClipper(vertex.x), ClipperController.getForClipper(vertex.y)));
 			}
 			
-			clipperConroller.AddPath(path, PolyType.ptSubject);
+			clipperController.AddPath(path, PolyType.ptSubject);
 		}
 		
 		FieldController[] holeControllers = holes.GetComponentsInChildren<FieldController>();
@@ -218,26 +218,26 @@ public class ObjectsManager : MonoBehaviour
 				path.Add(new IntPoint(ClipperController.getForClipper(vertex.x), ClipperController.getForClipper(vertex.y)));
 			}
 			
-			clipperConroller.AddPath(path, PolyType.ptClip);
+			clipperController.AddPath(path, PolyType.ptClip);
 		}
 
 		PathOfNodes[] holeControllerPaths = holePaths.GetComponentsInChildren<PathOfNodes>();
-		foreach(PathOfNodes path1 in holeControllerPaths)
+		foreach(PathOfNodes holePath in holeControllerPaths)
 		{
 			// Holes given as paths are subtracted from the playable area as well as mesh holes, so
 			// fullSquare is fillers minus all hole kinds.
-			fullSquare -= path1.getSquare();
+			fullSquare -= holePath.getSquare();
 			
 			// Two passes per hole path: the first result is stored as the initial shape, then the
 			// second exclusion runs against it. Reordering these calls changes the starting
 			// geometry.
-			clipperConroller.addExcludeCirclePath(path1, 0, 2);
+			clipperController.addExcludeCirclePath(holePath, 0, 2);
 			
-			clipperConroller.execute(true);
-			clipperConroller.setInitialFromResult();
-			clipperConroller.addExcludeCirclePath(path1, 1, 2);
+			clipperController.execute(true);
+			clipperController.setInitialFromResult();
+			clipperController.addExcludeCirclePath(holePath, 1, 2);
 			
-			clipperConroller.execute(true);
+			clipperController.execute(true);
 		}
 		
 		filledSquare = 0;
@@ -438,9 +438,9 @@ public class ObjectsManager : MonoBehaviour
 			enemiesMultiplierTime = time;
 			enemiesTimer = true;
 			
-			foreach(EnemyController o in enemyList)
+			foreach(EnemyController enemy in enemyList)
 			{
-				o.MulSpeedMagnitude(enemiesCoeff);
+				enemy.MulSpeedMagnitude(enemiesCoeff);
 			}
 		}
 		else
@@ -532,9 +532,9 @@ public class ObjectsManager : MonoBehaviour
 				if(enemiesMultiplierTime <= 0)
 				{
 					//Rever multiplication
-					foreach(EnemyController o in enemyList)
+					foreach(EnemyController enemy in enemyList)
 					{
-						o.MulSpeedMagnitude(1/enemiesCoeff);
+						enemy.MulSpeedMagnitude(1/enemiesCoeff);
 					}
 					enemiesTimer = false;
 				}
@@ -554,9 +554,7 @@ public class ObjectsManager : MonoBehaviour
 	public int getLifeBonus(int lives)
 	{
 		
-		int bonVal = lifeBonusVal * lives;
-		
-		return bonVal;
+		return lifeBonusVal * lives;
 	}
 	
 	/// <summary>
@@ -698,7 +696,7 @@ public class ObjectsManager : MonoBehaviour
 		
 		// Rounding happens per call, so many small gains can add up to a different total than one
 		// large gain.
-		int scoreAdd = (int) Mathf.RoundToInt(percDiff*10);
+		int scoreAdd = Mathf.RoundToInt(percDiff*10);
 		
 		addScore(scoreAdd);
 		
@@ -738,7 +736,7 @@ public class ObjectsManager : MonoBehaviour
 	/// </summary>
 	public void forceClearEditor()
 	{
-		balls = enemies.transform.GetComponentsInChildren<EnemyController>() as EnemyController[];
+		balls = enemies.transform.GetComponentsInChildren<EnemyController>();
 		
 		foreach(EnemyController ballController in balls)
 		{
@@ -889,7 +887,7 @@ public class ObjectsManager : MonoBehaviour
 	
 	public void clearEnemies()
 	{
-		balls = enemies.transform.GetComponentsInChildren<EnemyController>() as EnemyController[];
+		balls = enemies.transform.GetComponentsInChildren<EnemyController>();
 		
 		foreach(EnemyController ballController in balls)
 		{
